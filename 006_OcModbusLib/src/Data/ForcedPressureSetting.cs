@@ -1,0 +1,7 @@
+namespace OcModbusLib.Data
+{
+    public class ForcedPressureSetting
+    {
+        public float Slope;
+    }
+}

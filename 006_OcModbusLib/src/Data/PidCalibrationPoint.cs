@@ -1,0 +1,8 @@
+namespace OcModbusLib.Data
+{
+    public class PidCalibrationPoint
+    {
+        public float Raw;
+        public float Reference;
+    }
+}
