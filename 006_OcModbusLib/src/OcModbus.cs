@@ -171,13 +171,13 @@ namespace OcModbusLib
 
         public string getPidSwVersion()
         {
-            byte[] val = _modbus.Interface.ReadHoldingRegisters(MOD_ADR_SW_VERSION, 2);
+            ushort[] val = _modbus.Interface.ReadHoldingRegisters(MOD_ADR_SW_VERSION, 2);
             return _modbus.ToVersionString(val);
         }
 
         public string getPidHwVersion()
         {
-            byte[] val = _modbus.Interface.ReadHoldingRegisters(MOD_ADR_HW_VERSION, 2);
+            ushort[] val = _modbus.Interface.ReadHoldingRegisters(MOD_ADR_HW_VERSION, 2);
             return _modbus.ToVersionString(val);
         }
 
