@@ -41,6 +41,7 @@ namespace Firmware
 			var SectorAddress = new ushort[1];
 			var pages = new ushort[1];
 			NumTxBytes = 0;
+			bool updateOk = true;
 
 
 			try
@@ -147,8 +148,11 @@ namespace Firmware
 			}
 			catch (Exception ex)
 			{
+				updateOk = false;
 				OnUpdateException(ex);
 			}
+
+			OnUpdateResult(updateOk);
 		}
 
 		private void WriteSectorAddress(ushort address, ushort[] SectorAddress)
