@@ -6,8 +6,10 @@ namespace FA5xx_Common
 {
     public enum ePressureType
     {
+        Absolute,
         Relative,
-        Absolute
+        ePTYPE_barometric = Absolute,
+        ePTYPE_gauge = Relative
     }
 
     /// <summary>
