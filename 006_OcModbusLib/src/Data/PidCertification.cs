@@ -1,5 +1,3 @@
-using ModbusLib.Base;
-using ModbusLib.Devices;
 using System;
 using System.Collections.Generic;
 using System.IO;
