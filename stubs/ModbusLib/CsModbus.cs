@@ -22,7 +22,7 @@ namespace ModbusLib
         public const ushort MOD_ADR_CODE_SIGNATURE = 60014;
         public const ushort MOD_ADR_CODE_SIGNATURE_APP = 60016;
         public const ushort MOD_ADR_OPTION = 60018;
-        public const ushort MOD_ADR_LOCATION = 60020;
+        public const ushort MOD_ADR_LOCATION = 60050;
         public const ushort MOD_ADR_LOCATION_SIZE = 16;
         public const ushort MOD_ADR_NEXT_CAL_DATE = 60036;
         public const ushort MOD_ADR_FACTORY_MODE = 60040;
