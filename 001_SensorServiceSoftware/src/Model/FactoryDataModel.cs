@@ -1,4 +1,3 @@
-using DevExpress.Mvvm.POCO;
 using ModbusLib;
 using MvvmFoundation.Wpf;
 using OcModbusLib;

@@ -11,12 +11,10 @@
 using MvvmFoundation.Wpf;
 using System;
 using System.Collections.ObjectModel;
-using DevExpress.Xpf.Ribbon;
 using DevExpress.Xpf.Core;
 using System.Windows.Media.Animation;
 using System.Windows;
 using System.Windows.Controls;
-using CsControlsLib.Data;
 using SensorData;
 
 namespace Sensor_Service_Software.Model
@@ -337,9 +335,9 @@ namespace Sensor_Service_Software.Model
         /// <summary>
         /// Holds the eAnalogError member with value 0 until assigned.
         /// </summary>
-        private eAnalogError _ErrorIndex;
+        private FA5xx.ViewModel.FaAnalogOutputCalibrationVM.eAnalogError _ErrorIndex;
 
-        public eAnalogError ErrorIndex
+        public FA5xx.ViewModel.FaAnalogOutputCalibrationVM.eAnalogError ErrorIndex
         {
             get { return _ErrorIndex; }
             set
@@ -621,8 +619,8 @@ namespace Sensor_Service_Software.Model
         /// <summary>
         /// Created eagerly, but the setter raises no notification, the same as MBusDat.
         /// </summary>
-        private SensorData.ModbusTcpData _modbusTcpData = new SensorData.ModbusTcpData();
-        public SensorData.ModbusTcpData ModbusTcpData
+        private FA5xx_Common.Data.ModbusTcpSettings _modbusTcpData = new FA5xx_Common.Data.ModbusTcpSettings();
+        public FA5xx_Common.Data.ModbusTcpSettings ModbusTcpData
         {
             get { return _modbusTcpData; }
             set

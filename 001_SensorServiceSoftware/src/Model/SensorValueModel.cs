@@ -11,7 +11,7 @@ namespace Sensor_Service_Software.Model
     {
         public string Name { get; set; }
         public string Value { get; set; }
-        public Sensor.eOption Option { get; set; } = Sensor.eOption.None;
+        public FA5xx_Common.OptionSelection Option { get; set; } = FA5xx_Common.OptionSelection.None;
         public RegisterUnit SelectedRegisterUnit { get; set; }
         public string Min { get; set; }
         public string Max { get; set; }

@@ -1,3 +1,4 @@
+using FA5xx_Common;
 using ModbusLib;
 using Sensor_Service_Software.KM;
 using Sensor_Service_Software.Model;
@@ -84,7 +85,7 @@ namespace Sensor_Service_Software.Sensor
                     }
                 }
 
-                if (value.Option == eOption.None || containsOption(Modbus.getOption(), value.Option))
+                if (value.Option == OptionSelection.None || containsOption(Modbus.getOption(), value.Option))
                 {
                     DisplayValues.Add(new SensorValueModel()
                     {
@@ -100,9 +101,9 @@ namespace Sensor_Service_Software.Sensor
             }
         }
 
-        private bool containsOption(uint deviceOption, eOption valueOption)
+        private bool containsOption(uint deviceOption, OptionSelection valueOption)
         {            
-            foreach (eOption supportedOption in Enum.GetValues(typeof(eOption)))
+            foreach (OptionSelection supportedOption in Enum.GetValues(typeof(OptionSelection)))
             {
                 if ((deviceOption & (uint)supportedOption) == (uint)valueOption)
                     return true;
@@ -131,7 +132,7 @@ namespace Sensor_Service_Software.Sensor
                     }
                 }
 
-                if (value.Option == eOption.None || containsOption(Modbus.getOption(), value.Option))
+                if (value.Option == OptionSelection.None || containsOption(Modbus.getOption(), value.Option))
                 {                    
                     ActualValues.Add(new SensorValueModel()
                     {

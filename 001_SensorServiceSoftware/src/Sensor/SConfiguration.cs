@@ -1,3 +1,4 @@
+using FA5xx_Common;
 using SensorData;
 using System.Collections.Generic;
 using Utilities;
@@ -16,7 +17,7 @@ namespace Sensor_Service_Software.Sensor
         public List<string> UnitList { get; set; }
         public List<RegisterUnit> RegisterUnitList { get; set; }
         public string Format { get; set; }
-        public eOption Option { get; set; } = eOption.None;
+        public OptionSelection Option { get; set; } = OptionSelection.None;
         public ushort? DisplayUnitIndexRegister { get; set; }
     }
 

@@ -11,7 +11,7 @@ namespace Sensor_Service_Software.DeviceSpecific.ViewModel
         {
             FaModbus faModbus = new FaModbus(modbus);
 
-            GeneralSettingsData = new UserControls.ViewModel.GeneralSettingsVM(modbus);
+            GeneralSettingsData = new Sensor_Service_Software.UserControls.ViewModel.GeneralSettingsVM(modbus);
             SystemPressureData = new FA5xx.ViewModel.FaSystemPressureVM(faModbus);
             OnePointCalibrationSettingsData = new FA5xx.ViewModel.FaOnePointCalibrationSettingsVM(faModbus);
         }

@@ -10,7 +10,7 @@ namespace Sensor_Service_Software.DeviceSpecific.ViewModel
         {
             FoModbus foModbus = new FoModbus(modbus);
 
-            GeneralSettingsData = new UserControls.ViewModel.GeneralSettingsVM(modbus);
+            GeneralSettingsData = new Sensor_Service_Software.UserControls.ViewModel.GeneralSettingsVM(modbus);
             OilSelectionData = new FO5xx.ViewModel.FoOilSelectionVM(foModbus);
         }
 

@@ -10,7 +10,7 @@ namespace Sensor_Service_Software.DeviceSpecific.ViewModel
     {
         public KmSettingsVM(CsModbus modbus, uint codeSignature)
         {
-            GeneralSettingsData = new UserControls.ViewModel.GeneralSettingsVM(modbus);
+            GeneralSettingsData = new Sensor_Service_Software.UserControls.ViewModel.GeneralSettingsVM(modbus);
 
             if (codeSignature != SensorType.GetCodeSignature(eType.KM422))
             {

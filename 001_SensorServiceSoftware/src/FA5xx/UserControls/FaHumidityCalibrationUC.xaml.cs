@@ -6,7 +6,6 @@ using Sensor_Service_Software.FA5xx.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Data;
-using DevExpress.Data.Summary;
 using DevExpress.Xpf.Grid;
 
 namespace Sensor_Service_Software.FA5xx.UserControls

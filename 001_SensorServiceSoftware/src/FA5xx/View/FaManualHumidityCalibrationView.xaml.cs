@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Sensor_Service_Software.FA5xx.ViewModel;
 using DevExpress.Xpf.Grid;
-using Modbus;
-using FirmwareUpload;
 using DevExpress.Xpf.Core;
 using Sensor_Service_Software.FA5xx.Model;
 using FaModbusLib;

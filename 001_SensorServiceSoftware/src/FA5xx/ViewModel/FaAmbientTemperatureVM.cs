@@ -1,7 +1,5 @@
-using Modbus;
 using MvvmFoundation.Wpf;
 using Newtonsoft.Json;
-using Sensor_Service_Software.FA5xx.Models;
 using Sensor_Service_Software.FA5xx.Model;
 using SensorData;
 using System;

@@ -1,6 +1,4 @@
-using Modbus;
 using MvvmFoundation.Wpf;
-using Sensor_Service_Software.FA5xx.Models;
 using Sensor_Service_Software.FA5xx.Model;
 using SensorData;
 using System;

@@ -27,5 +27,12 @@ namespace Sensor_Service_Software.FO5xx.UserControls
             get { return (Sensor_Service_Software.OI5xx.ViewModel.FoCalibrationVM)GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
+        /// <summary>
+        /// The grid's summary: how many calibration points the table holds, of the most the sensor keeps.
+        /// </summary>
+        private void GridControl_CustomSummary(object sender, DevExpress.Data.CustomSummaryEventArgs e)
+        {
+            e.TotalValue = Data == null ? null : e.Rows.Count + " / " + Data.CalibrationCntMax;
+        }
     }
 }

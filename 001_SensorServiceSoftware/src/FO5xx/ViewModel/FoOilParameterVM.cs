@@ -2,7 +2,6 @@ using System;
 using Utilities;
 using MvvmFoundation.Wpf;
 using System.IO.Ports;
-using Sensor_Service_Software.SensorHandle;
 using Sensor_Service_Software.Sensor;
 using Sensor_Service_Software.Model;
 using CsControlsLib.ViewModel;

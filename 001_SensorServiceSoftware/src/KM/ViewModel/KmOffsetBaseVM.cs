@@ -3,7 +3,6 @@ using Utilities;
 using MvvmFoundation.Wpf;
 using System.Collections.ObjectModel;
 using System.IO.Ports;
-using Sensor_Service_Software.SensorHandle;
 using Sensor_Service_Software.Sensor;
 using Sensor_Service_Software.Model;
 using CsControlsLib.ViewModel;

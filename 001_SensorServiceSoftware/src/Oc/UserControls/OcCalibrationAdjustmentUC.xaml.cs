@@ -7,10 +7,8 @@ namespace Sensor_Service_Software.Oc.UserControls
     using SensorData;
     using System.Windows;
     using System.Windows.Controls;
-    using CS_Controls_DLL.Helpers.Session;
     using System.Diagnostics.CodeAnalysis;
     using Sensor_Service_Software.Oc.ViewModel;
-    using static CS_Controls_DLL.Languages.Languages;
 
     /// <summary>
     /// Interaktionslogik für OcCalibrationAdjustmentUC.xaml

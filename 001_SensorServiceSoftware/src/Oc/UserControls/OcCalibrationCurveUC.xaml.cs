@@ -9,7 +9,6 @@ namespace Sensor_Service_Software.Oc.UserControls
     using System.Windows.Controls;
     using System.Diagnostics.CodeAnalysis;
     using Sensor_Service_Software.Oc.ViewModel;
-    using CS_Controls_DLL.Helpers.SensorDataGrid.Columns;
 
     /// <summary>
     /// Interaktionslogik für OcCalibrationCurveUC.xaml

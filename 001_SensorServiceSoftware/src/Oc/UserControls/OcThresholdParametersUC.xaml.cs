@@ -5,7 +5,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using SensorData;
-using static SensorData.Oc_Sensor;
 using Sensor_Service_Software.Oc.ViewModel;
 
 namespace Sensor_Service_Software.Oc.UserControls
