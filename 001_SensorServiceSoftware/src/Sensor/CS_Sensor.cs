@@ -381,7 +381,8 @@ namespace Sensor_Service_Software.Sensor
         {
             foreach (var value in DisplayValues)
             {
-                _modbus.setU32(value.DisplayUnitIndexRegister, SSUnits.getUnitIndex(value.DisplayUnit));
+                if (value.DisplayUnitIndexRegister != 0)
+                    _modbus.setU32(value.DisplayUnitIndexRegister, SSUnits.getUnitIndex(value.DisplayUnit));
             }
         }     
 
@@ -399,6 +400,15 @@ namespace Sensor_Service_Software.Sensor
                     UnitIndex = value.RegisterUnitList.IndexOf(value.RegisterUnitList.Find(x=>x.Unit == value.SelectedRegisterUnit.Unit))
                 });
             }          
+
+            foreach (var value in ActualValues)
+            {
+                valueUnitSetting.ActualValuesSettings.Add(new ValueSetting()
+                {
+                    Name = value.Name,
+                    UnitIndex = value.RegisterUnitList.IndexOf(value.RegisterUnitList.Find(x => x.Unit == value.SelectedRegisterUnit.Unit))
+                });
+            }
 
             foreach (var value in ExtendedValues)
             {
