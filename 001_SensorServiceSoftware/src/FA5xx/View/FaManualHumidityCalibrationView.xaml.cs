@@ -27,5 +27,11 @@ namespace Sensor_Service_Software.Fa5xx.View
         {
             this.Close();
         }
+
+        // The Close button runs the view model's CloseCommand (after this handler) and closes the view.
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
     }
 }
