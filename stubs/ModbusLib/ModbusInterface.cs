@@ -71,19 +71,23 @@ namespace ModbusLib
             Request(request);
         }
 
+        /// <summary>One request at a time: the program polls from a timer while its pages read and write.</summary>
         private byte[] Request(byte[] request)
         {
-            for (int attempt = 0; ; attempt++)
+            lock (this)
             {
-                try
+                for (int attempt = 0; ; attempt++)
                 {
-                    byte[] reply = Transfer(request);
-                    if (reply[0] == (request[0] | 0x80))
-                        throw new SlaveException(request[0], reply[1]);
-                    return reply;
-                }
-                catch (TimeoutException) when (attempt < _retries)
-                {
+                    try
+                    {
+                        byte[] reply = Transfer(request);
+                        if (reply[0] == (request[0] | 0x80))
+                            throw new SlaveException(request[0], reply[1]);
+                        return reply;
+                    }
+                    catch (TimeoutException) when (attempt < _retries)
+                    {
+                    }
                 }
             }
         }

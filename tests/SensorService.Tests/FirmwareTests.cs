@@ -17,7 +17,7 @@ namespace SensorService.Tests
         public void Dispose() => Directory.Delete(_folder, true);
 
         /// <summary>A flash file: a byte pattern with the header at the offset, its 32-bit word sum zero.</summary>
-        private string FlashFile(string name, int size, int headerOffset, uint signature, uint length = 0)
+        internal string FlashFile(string name, int size, int headerOffset, uint signature, uint length = 0)
         {
             var data = new byte[size];
             for (int i = 0; i < size; i++)

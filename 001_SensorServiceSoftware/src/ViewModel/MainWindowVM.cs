@@ -35,6 +35,8 @@ namespace Sensor_Service_Software.ViewModel
         private RelayCommand _ConnectCommand;
         private RelayCommand _DisconnectCommand;
         private RelayCommand _UpdateFirmwareCommand;
+        private RelayCommand _GetDisplayUnitsCommand;
+        private RelayCommand _SetDisplayUnitsCommand;
         private int _FirmwareProgress;
         private string _FirmwareState;
 
@@ -116,6 +118,30 @@ namespace Sensor_Service_Software.ViewModel
                 () => Model.IsConnected && !string.IsNullOrEmpty(Settings.SelectedUpdateFileName)));
         }
 
+        public RelayCommand GetDisplayUnitsCommand
+        {
+            get => _GetDisplayUnitsCommand ?? (_GetDisplayUnitsCommand = new RelayCommand(() => DisplayUnits(Sensor.GetDisplayUnits), () => Model.IsConnected));
+        }
+
+        public RelayCommand SetDisplayUnitsCommand
+        {
+            get => _SetDisplayUnitsCommand ?? (_SetDisplayUnitsCommand = new RelayCommand(() => DisplayUnits(Sensor.SetDisplayUnits), () => Model.IsConnected));
+        }
+
+        private void DisplayUnits(Action transfer)
+        {
+            try
+            {
+                transfer();
+                foreach (var value in DisplayValues)
+                    value.Data = value.Data;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleThemed(ex, "Display units");
+            }
+        }
+
         private void Connect()
         {
             try
@@ -181,7 +207,6 @@ namespace Sensor_Service_Software.ViewModel
 
         private void ShowValues()
         {
-            Sensor.GetDisplayUnits();
             Fill(DisplayValues, Sensor.DisplayValues);
             Fill(ActualValues, Sensor.ActualValues);
             Fill(ExtendedValues, Sensor.ExtendedValues);
