@@ -70,7 +70,7 @@ namespace Firmware
 						MemCopyBytesToMB(ref rawData, 0, ref data, pos, PACKAGE_DATA_SIZE);
 						_modbus.WriteExtFlash(address, rawData);
 
-						OnUpdateDataBytePos(data[pos]);
+						OnUpdateDataBytePos(pos);
 						OnUpdateSectorPos(pos);
 
 						pos += PACKAGE_DATA_SIZE;

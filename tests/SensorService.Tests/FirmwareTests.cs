@@ -64,6 +64,7 @@ namespace SensorService.Tests
             public readonly List<Exception> Errors = new List<Exception>();
             public readonly List<bool> Results = new List<bool>();
             public readonly List<string> Steps = new List<string>();
+            public readonly List<int> BytePositions = new List<int>();
 
             public Events(FirmwareUpload upload)
             {
@@ -72,6 +73,7 @@ namespace SensorService.Tests
                 upload.ReportUploadResult += Results.Add;
                 upload.ReportEnterBootloaderEvent += state => Steps.Add("boot " + state);
                 upload.ReportFlashEraseEvent += state => Steps.Add("erase " + state);
+                upload.ReportUpdateDataBytePos += BytePositions.Add;
             }
         }
 
@@ -179,6 +181,7 @@ namespace SensorService.Tests
             Assert.Equal("63400 63400 63400 63200 63200 63200 60040 64452", Addresses(standIn));
             Assert.Equal(new ushort[] { 0, 0, 1, 0, 256, 1, 0, 512, 1 }, Sent(standIn, 63400));
             Assert.Equal(Registers(path, 720), Sent(standIn, 63200).Where((_, i) => i % 122 >= 2));
+            Assert.Equal(new[] { 0, 240, 480 }, events.BytePositions);
             Assert.Equal(3, events.Progress.Count);
         }
 

@@ -4,6 +4,8 @@ using CS.FO.Modbus;
 using CS.FO.Modbus.Model;
 using Sensor_Service_Software.DeviceSpecific.ViewModel;
 using Sensor_Service_Software.KM;
+using Sensor_Service_Software.Model;
+using Sensor_Service_Software.Sensor;
 using SensorData;
 using Xunit;
 
@@ -130,6 +132,10 @@ namespace SensorService.Tests
             Assert.Equal("4711-0815", km.GetMaterialNumber());
             Assert.Equal("20240042", km.GetSerialEvrato());
             Assert.Equal(16f, km.GetMaxPressure());
+            var row = new FactoryDataModel(standIn.Modbus);
+            row.GetCommand.Execute("MaxPressure");
+            Assert.Equal("16", row.Value);
+            Assert.Equal("16", new CS_Sensor(standIn.Modbus, new SensorConfiguration(), null).GetCustomerSpecificData()["MaxPressure"]);
             standIn.Sensor.Preset(12201, 0x0009);
             Assert.True(float.IsNaN(km.GetMaxPressure()));
         }

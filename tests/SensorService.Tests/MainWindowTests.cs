@@ -39,6 +39,8 @@ namespace SensorService.Tests
         {
             _sensor.Preset(1000, 0x41AC, 0);   // 21.5 °C
             _sensor.Preset(1002, 0x42E2, 0x6666);   // 113.2 °F
+            _sensor.Preset(1300, 0, 1);   // display unit °F
+            _sensor.Preset(1400, 0x41AC, 0, 0x4190, 0, 0x41CA, 0);   // 21.5, min 18, max 25.25
             var vm = ConnectOverTcp(eType.FA);
 
             Assert.True(vm.Model.IsConnected);
@@ -47,8 +49,14 @@ namespace SensorService.Tests
             Assert.Equal("1281", vm.FactoryData.First(x => x.Caption == "CodeSignature").Value);
             vm.Poll();
             Assert.Equal("21.50", vm.DisplayValues.First(x => x.Name == "Temperature").Value);
+            var extended = Assert.Single(vm.ExtendedValues);
+            Assert.Equal(("21.50", "18.00", "25.25"), (extended.Value, extended.Min, extended.Max));
 
             var temperature = vm.DisplayValues.First(x => x.Name == "Temperature");
+            Assert.Equal("°F", temperature.DisplayUnit);
+            temperature.DisplayUnit = "°C";
+            vm.SetDisplayUnitsCommand.Execute(null);
+            Assert.Equal(new ushort[] { 0, 0 }, _sensor.Read(1300, 2));
             temperature.SelectedRegisterUnit = temperature.RegisterUnitList[1];
             vm.DisconnectCommand.Execute(null);
             vm.SaveSettings();

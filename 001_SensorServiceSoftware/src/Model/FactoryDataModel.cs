@@ -215,6 +215,9 @@ namespace Sensor_Service_Software.Model
                     case "MaterialNumber":
                         Value = _kmModbus.GetMaterialNumber();
                         break;
+                    case "MaxPressure":
+                        Value = _kmModbus.GetMaxPressure().ToString();
+                        break;
                     case "PID ProductionCode":
                         Value = _ocModbus.getPidProductionCode();
                         break;

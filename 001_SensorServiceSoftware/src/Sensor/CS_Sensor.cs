@@ -302,6 +302,7 @@ namespace Sensor_Service_Software.Sensor
             KmModbus km = new KmModbus(_modbus);
             CustomerSpecificData.CustomerSerial = km.GetSerialEvrato();
             CustomerSpecificData.MaterialNumber = km.GetMaterialNumber();
+            CustomerSpecificData.MaxPressure = km.GetMaxPressure().ToString();
             return CustomerSpecificData.DictionaryFromType();
 
         }

@@ -166,6 +166,7 @@ namespace Sensor_Service_Software.ViewModel
                 SensorFamily = Enum.GetValues(typeof(eType)).Cast<eType>().First(x => SensorType.GetCodeSignature(x) == signature);
 
                 Sensor = new CS_Sensor(Modbus, Configuration, Settings.ValueUnitSettings.Find(x => x.Signature == signature));
+                Sensor.GetDisplayUnits();
                 ShowFactoryData();
                 ShowValues();
 
@@ -191,7 +192,7 @@ namespace Sensor_Service_Software.ViewModel
             if (SensorFamily == eType.KM || SensorFamily == eType.KM422 || SensorFamily == eType.Km50H)
             {
                 foreach (var field in Sensor.GetCustomerSpecificData())
-                    FactoryData.Add(new FactoryDataModel(Modbus) { Caption = field.Key, Value = field.Value?.ToString() });
+                    FactoryData.Add(new FactoryDataModel(Modbus) { Caption = field.Key, Value = field.Value?.ToString(), AllowEdit = field.Key != "MaxPressure" });
             }
             else if (SensorFamily == eType.OC)
             {
@@ -252,8 +253,7 @@ namespace Sensor_Service_Software.ViewModel
 
         private void Close()
         {
-            _pollTimer?.Dispose();
-            _pollTimer = null;
+            StopPolling();
             Modbus?.Dispose();
             Modbus = null;
             Sensor = null;
@@ -261,6 +261,17 @@ namespace Sensor_Service_Software.ViewModel
             Model.ConnectionState = eConnectionStatus.Disconnected;
             Model.Title = Branding.AppHeader;
             SensorDisconnected?.Invoke();
+        }
+
+        /// <summary>Stops the poll timer and waits for a poll that is running, so none runs on a closed link.</summary>
+        private void StopPolling()
+        {
+            if (_pollTimer == null)
+                return;
+            using (var stopped = new ManualResetEvent(false))
+                if (_pollTimer.Dispose(stopped))
+                    stopped.WaitOne();
+            _pollTimer = null;
         }
 
         /// <summary>Uploads the selected file to the connected sensor, then closes the connection (the sensor restarts).</summary>
@@ -275,8 +286,7 @@ namespace Sensor_Service_Software.ViewModel
                 StartPage = 4,
                 ExternalFlashBlocksize = 4096
             };
-            _pollTimer?.Dispose();
-            _pollTimer = null;
+            StopPolling();
             FirmwareUpload upload = Settings.IsModbusTcpChecked
                 ? new FirmwareUploadEthernet(Modbus, settings)
                 : new FirmwareUploadSerial(Modbus, _serialPort, settings);
