@@ -28,10 +28,6 @@ namespace SensorData
 
     public class Analog4_20Calibration
     {
-        public Analog4_20Calibration()
-        {
-        }
-
         public Analog4_20Calibration(float currentLow, float currentLowIs, float currentHigh, float currentHighIs)
         {
             CurrentLow = currentLow;

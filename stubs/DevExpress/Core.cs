@@ -28,8 +28,6 @@ namespace DevExpress.Xpf.Core
             DependencyProperty.RegisterAttached("Theme", typeof(Theme), typeof(ThemeManager), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
         public static void SetTheme(DependencyObject element, Theme theme) => element.SetValue(ThemeProperty, theme);
-
-        public static Theme GetTheme(DependencyObject element) => (Theme)element.GetValue(ThemeProperty);
     }
 
     public class ThemedWindow : Window

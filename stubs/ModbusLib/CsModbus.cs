@@ -56,8 +56,6 @@ namespace ModbusLib
         #region registers
         public ushort getU16(ushort address) => Interface.ReadHoldingRegisters(address, 1)[0];
 
-        public void setU16(ushort address, ushort value) => Interface.WriteMultipleRegisters(address, new[] { value });
-
         public uint getU32(ushort address) => new ModbusStreamReader(Interface.ReadHoldingRegisters(address, 2), WordOrder).ReadU32();
 
         public void setU32(ushort address, uint value)

@@ -38,8 +38,6 @@ namespace ModbusLib
 
         protected override byte[] Transfer(byte[] request)
         {
-            if (_client == null)
-                Connect();
             NetworkStream stream = _client.GetStream();
             stream.ReadTimeout = _readTimeout;
             stream.WriteTimeout = _writeTimeout;

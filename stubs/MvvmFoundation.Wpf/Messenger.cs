@@ -17,8 +17,6 @@ namespace MvvmFoundation.Wpf
 
         public void Register(string message, Action callback)
         {
-            if (callback == null)
-                throw new ArgumentNullException(nameof(callback));
             lock (_actions)
             {
                 if (!_actions.TryGetValue(message, out var list))

@@ -11,12 +11,6 @@ namespace NModbus
         public SlaveException(byte functionCode, byte slaveExceptionCode)
             : base("Modbus exception reply: function " + functionCode + ", exception code " + slaveExceptionCode)
         {
-            FunctionCode = functionCode;
-            SlaveExceptionCode = slaveExceptionCode;
         }
-
-        public byte FunctionCode { get; }
-
-        public byte SlaveExceptionCode { get; }
     }
 }

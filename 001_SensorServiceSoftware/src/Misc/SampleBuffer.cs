@@ -17,8 +17,6 @@ namespace Sensor_Service_Software.Misc
             _minSamples = minSamples;
         }
 
-        public int Count => _samples.Count;
-
         public double Average => _samples.Count >= _minSamples ? _samples.Average() : double.NaN;
 
         public void Add(double sample)
