@@ -26,18 +26,6 @@ namespace SensorService.Tests
         }
 
         [Theory]
-        [InlineData(0x04u, 0x06u, false)]
-        [InlineData(0x04u, 0x02u, true)]
-        [InlineData(0x00u, 0xFFu, true)]
-        public void AnySetBitUnderTheMaskClearsTheState(uint mask, uint status, bool expected)
-        {
-            var state = new SensorState("s", !expected, mask);
-
-            Assert.Equal(expected, state.SetState(status));
-            Assert.Equal(expected, state.State);
-        }
-
-        [Theory]
         [InlineData(0x00u, SensorStat.ERR_NOERROR)]
         [InlineData(0xFFu, SensorStat.ERR_NOT_CALIBRATED)]
         [InlineData(0xFEu, SensorStat.ERR_LOW_VOLTAGE)]

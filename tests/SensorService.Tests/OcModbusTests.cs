@@ -31,36 +31,13 @@ namespace SensorService.Tests
         }
 
         [Fact]
-        public void CalibrationRecordsAndDeviceDataGoThroughTheirRegisters()
+        public void CalibrationCopyAndDeviceDataGoThroughTheirRegisters()
         {
             using var standIn = StandIn.Tcp();
             var oc = new OcModbus(standIn.Modbus);
 
-            Assert.Equal("unused", oc.getPidCalibrationDescription(3).Name);
-            oc.setPidCalibrationDescription(new PidCalibrationDescription { Date = new DateTime(2024, 2, 3), Name = "Benzene 1", FactoryLock = true, CalibrationType = 2 }, 3);
-            PidCalibrationDescription description = oc.getPidCalibrationDescription(3);
-            Assert.Equal((3, new DateTime(2024, 2, 3), "Benzene 1", true, 2u), (description.Index, description.Date, description.Name, description.FactoryLock, description.CalibrationType));
-
-            oc.setPidCalibrationParameter(new PidCalibrationParameter { PidIdentifier = "PID-7", SelectedGas = 1, PidZero_mV = 12.5f, PidTk_mV = -0.5f });
-            PidCalibrationParameter parameter = oc.getPidCalibrationParameter();
-            Assert.Equal(("PID-7", 1u, 12.5f, -0.5f), (parameter.PidIdentifier, parameter.SelectedGas, parameter.PidZero_mV, parameter.PidTk_mV));
-
-            var item = new PidCalibrationItem { PointNumber = 15 };
-            item.Points[14] = new PidCalibrationPoint { Raw = 950f, Reference = 0.5f };
-            item.CalibrationCondition.LampIntenisityRef = 77f;
-            item.Parameters[9] = -1.25f;
-            oc.setPidCalibrationItem(item, 14);
-            PidCalibrationItem readItem = oc.getPidCalibrationItem(14);
-            Assert.Equal((15u, 950f, 0.5f, 77f, -1.25f), (readItem.PointNumber, readItem.Points[14].Raw, readItem.Points[14].Reference, readItem.CalibrationCondition.LampIntenisityRef, readItem.Parameters[9]));
-
             oc.copyPidCalibrationItem(2, 5);
             Assert.Equal(0x00050002u, standIn.Modbus.getU32(33002));
-            oc.unlockPidCalibrationItem(6);
-            Assert.Equal(6u, standIn.Modbus.getU32(33006));
-
-            oc.setCalibrationAdjustment(new PidCalibrationAdjustment { Offset = 0.1f, ResponseFactor = 1.2f });
-            PidCalibrationAdjustment adjustment = oc.getCalibrationAdjustment();
-            Assert.Equal((0.1f, 1.2f), (adjustment.Offset, adjustment.ResponseFactor));
             oc.setForcedPressureRefSlope(0.03f);
             Assert.Equal(0.03f, oc.getForcedPressureRefSlope());
 

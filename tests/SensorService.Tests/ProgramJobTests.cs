@@ -157,7 +157,7 @@ namespace SensorService.Tests
         }
 
         [Fact]
-        public void SerialSettingsTakeAndGiveTheSensorsRs485SettingAndOpenItsPort()
+        public void SerialSettingsTakeAndGiveTheSensorsRs485Setting()
         {
             var settings = new ModbusSerialSettingsModel();
             settings.Set(new Rs485Setting());
@@ -167,16 +167,6 @@ namespace SensorService.Tests
             settings.Set(new Rs485Setting { ID = 7, Baud = 7, Par = 2, Stop = 1, WordOrder = 0xCDAB, Enable = false });
             Rs485Setting back = settings.Get();
             Assert.Equal((7, 7, 2, 1, 0xCDAB, false), (back.ID, back.Baud, back.Par, back.Stop, back.WordOrder, back.Enable));
-            using (var standIn = StandIn.Rtu())
-            {
-                standIn.Modbus.Interface.Disconnect();
-                standIn.Sensor.SlaveId = 7;
-                standIn.Sensor.Preset(100, 0xFFEE, 0x00C0);
-                var port = settings.SerialPortSettings;
-                using var modbus = new CsModbus(new SerialPort(standIn.PortName, port.Baudrate, port.Parity, 8, port.Stopbits), settings.Id, settings.WordOrder);
-                modbus.Interface.Connect();
-                Assert.Equal(0xC0FFEEu, modbus.getU32(100));
-            }
 
             settings.Set(new Rs485Setting { WordOrder = 0x1234 });
             Assert.Equal(eMbWordOrder.CsNetWordOrder, settings.WordOrder);

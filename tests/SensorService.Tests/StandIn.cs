@@ -10,29 +10,23 @@ namespace SensorService.Tests
     {
         public readonly SensorStandIn.SensorStandIn Sensor = new SensorStandIn.SensorStandIn();
         public readonly CsModbus Modbus;
-        public readonly string PortName;
         public readonly SerialPort SerialPort;
-        public readonly int TcpPort;
 
-        private StandIn(bool rtu, eMbWordOrder wordOrder)
+        private StandIn(bool rtu)
         {
             if (rtu)
             {
-                PortName = Sensor.StartRtu();
-                SerialPort = new SerialPort(PortName, 19200, Parity.Even, 8, StopBits.One);
-                Modbus = new CsModbus(SerialPort, 1, wordOrder);
+                SerialPort = new SerialPort(Sensor.StartRtu(), 19200, Parity.Even, 8, StopBits.One);
+                Modbus = new CsModbus(SerialPort, 1, eMbWordOrder.HiByte_LoByte_HiWord_HiByte_LoByte_LoWord);
             }
             else
-            {
-                TcpPort = Sensor.StartTcp();
-                Modbus = new CsModbus("127.0.0.1", TcpPort, 1, wordOrder);
-            }
+                Modbus = new CsModbus("127.0.0.1", Sensor.StartTcp(), 1);
             Modbus.Interface.Connect();
         }
 
-        public static StandIn Tcp(eMbWordOrder wordOrder = eMbWordOrder.HiByte_LoByte_HiWord_HiByte_LoByte_LoWord) => new StandIn(false, wordOrder);
+        public static StandIn Tcp() => new StandIn(false);
 
-        public static StandIn Rtu(eMbWordOrder wordOrder = eMbWordOrder.HiByte_LoByte_HiWord_HiByte_LoByte_LoWord) => new StandIn(true, wordOrder);
+        public static StandIn Rtu() => new StandIn(true);
 
         public void Dispose()
         {
