@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using FA5xx_Common;
@@ -131,6 +132,11 @@ namespace SensorService.Tests
             analog.Channel.TestCurrent = 12f;
             analog.SetAnalogOutputTestCurrentCommand.Execute(null);
             Assert.Equal(12f, Words.Float(standIn, 60212));
+
+            var changed = new List<string>();
+            analog.Channel.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+            analog.GetAnalogOutputCalibrationValuesCommand.Execute(null);
+            Assert.Equal(new[] { "CurrentLowIs", "CurrentHighIs" }, changed);
         }
 
         [Fact]

@@ -44,6 +44,7 @@ namespace SensorService.Tests
             calibration.AddCalibrationItemCmd.Execute(null);
             calibration.AddCalibrationItemCmd.Execute(null);
             calibration.DeleteCalibrationItemCmd.Execute(5);
+            calibration.AddCalibrationItemCmd.Execute(5);
             Assert.Equal(1, calibration.CalibrationCnt);
 
             for (int i = 0; i < 12; i++)

@@ -53,5 +53,20 @@ namespace SensorService.Tests
             Assert.Equal((uint)(average + 2), sensor.AverageCntS);
             Assert.Equal(average / 100, sensor.TempAverage, 3);
         }
+
+        [Fact]
+        public void ReadErrorsFlagTheCalibrationUntilTheSamplingStarts()
+        {
+            using var standIn = StandIn.Tcp();
+            var sensor = new CalibrationSensor(new FaModbus(standIn.Modbus));
+            standIn.Modbus.Interface.SetReadTimeout(50);
+            standIn.Sensor.SlaveId = 2;   // the sensor no longer answers
+            for (int i = 0; i < 5; i++)
+                sensor.GetCalibValues();
+            Assert.True(sensor.CalibrationError);
+
+            sensor.ResetCalibValues();
+            Assert.False(sensor.CalibrationError);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using OcModbusLib;
@@ -88,6 +89,10 @@ namespace SensorService.Tests
 
             analog.SelectedChannel = eAnalogChannel.Channel2;
             Assert.Equal((4f, 4.1f), (analog.Channel.CurrentLow, analog.Channel.CurrentLowIs));
+            var changed = new List<string>();
+            analog.Channel.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+            analog.GetAnalogOutputCalibrationValuesCommand.Execute(null);
+            Assert.Equal(new[] { "CurrentLow", "CurrentLowIs", "CurrentHigh", "CurrentHighIs" }, changed);
             analog.Channel.CurrentHigh = 20f;
             analog.SetAnalogOutputCurrentHighCommand.Execute(null);
             Assert.Equal(20f, Words.Float(standIn, 60242));

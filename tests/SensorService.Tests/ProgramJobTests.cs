@@ -34,6 +34,9 @@ namespace SensorService.Tests
             row.SetCommand.Execute("PID Heating Cartridge");
             Assert.Equal(Enumerable.Repeat(new uint[] { 1, 0 }, 6).SelectMany(x => x),
                 standIn.Sensor.Writes.Where(w => w.Address == CsModbus.MOD_ADR_FACTORY_MODE).Select(w => (uint)w.Data[1]));
+            row.Value = "not a date";
+            Record.Exception(() => row.SetCommand.Execute("CalibrationDate"));   // its error message box needs WPF, which the tests run without
+            Assert.Equal(0u, Words.U32(standIn, CsModbus.MOD_ADR_FACTORY_MODE));
 
             var read = new FactoryDataModel(standIn.Modbus);
             string Get(string field)

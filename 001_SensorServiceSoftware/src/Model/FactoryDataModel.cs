@@ -104,55 +104,61 @@ namespace Sensor_Service_Software.Model
             try
             {
                 _modbus.setFactoryMode();
-                switch (parameter.ToString())
+                try
                 {
-                    case "ProductionCode":
-                        _modbus.setProductionCode(Value);
-                        break;
-                    case "SerialNumber":
-                        _modbus.setSerial(Value);
-                        break;
-                    case "PartNumber":
-                        _modbus.setPartNum(Value);
-                        break;
-                    case "HardwareVersion":
-                        _modbus.setHwVersion(Value);
-                        break;
-                    case "ProductionDate":
-                        _modbus.setProductionDate(DateTime.Parse(Value));
-                        break;
-                    case "CalibrationDate":
-                        _modbus.setCalDate(DateTime.Parse(Value));
-                        break;
-                    case "CustomerSerial":
-                        _kmModbus.SetSerialEvrato(Value);
-                        break;
-                    case "MaterialNumber":
-                        _kmModbus.SetMaterialNumber(Value);
-                        break;
-                    case "PID ProductionCode":
-                        _ocModbus.setPidProductionCode(Value);
-                        break;
-                    case "PID SerialNumber":
-                        _ocModbus.setPidSerial(Value);
-                        break;
-                    case "PID PartNumber":
-                        _ocModbus.setPidPartNum(Value);
-                        break;
-                    case "PID HardwareVersion":
-                        _ocModbus.setPidHwVersion(Value);
-                        break;
-                    case "PID ProductionDate":
-                        _ocModbus.setPidProductionDate(DateTime.Parse(Value));
-                        break;
-                    case "PID CalibrationDate":
-                        _ocModbus.setPidCalibrationDate(DateTime.Parse(Value));
-                        break;
-                    case "PID Heating Cartridge":
-                        _ocModbus.SetHeatingCartridgeMounted(this.ValueBool);
-                        break;
+                    switch (parameter.ToString())
+                    {
+                        case "ProductionCode":
+                            _modbus.setProductionCode(Value);
+                            break;
+                        case "SerialNumber":
+                            _modbus.setSerial(Value);
+                            break;
+                        case "PartNumber":
+                            _modbus.setPartNum(Value);
+                            break;
+                        case "HardwareVersion":
+                            _modbus.setHwVersion(Value);
+                            break;
+                        case "ProductionDate":
+                            _modbus.setProductionDate(DateTime.Parse(Value));
+                            break;
+                        case "CalibrationDate":
+                            _modbus.setCalDate(DateTime.Parse(Value));
+                            break;
+                        case "CustomerSerial":
+                            _kmModbus.SetSerialEvrato(Value);
+                            break;
+                        case "MaterialNumber":
+                            _kmModbus.SetMaterialNumber(Value);
+                            break;
+                        case "PID ProductionCode":
+                            _ocModbus.setPidProductionCode(Value);
+                            break;
+                        case "PID SerialNumber":
+                            _ocModbus.setPidSerial(Value);
+                            break;
+                        case "PID PartNumber":
+                            _ocModbus.setPidPartNum(Value);
+                            break;
+                        case "PID HardwareVersion":
+                            _ocModbus.setPidHwVersion(Value);
+                            break;
+                        case "PID ProductionDate":
+                            _ocModbus.setPidProductionDate(DateTime.Parse(Value));
+                            break;
+                        case "PID CalibrationDate":
+                            _ocModbus.setPidCalibrationDate(DateTime.Parse(Value));
+                            break;
+                        case "PID Heating Cartridge":
+                            _ocModbus.SetHeatingCartridgeMounted(this.ValueBool);
+                            break;
+                    }
                 }
-                _modbus.quitFactoryMode();
+                finally
+                {
+                    _modbus.quitFactoryMode();
+                }
             }
             catch (Exception ex)
             {

@@ -186,7 +186,7 @@ namespace Sensor_Service_Software.Sensor
 
                 if (valueUnitSetting != null)
                 {
-                    var setting = valueUnitSetting.ExtendedValuesSettings.Find(x => x.Name == value.Name);
+                    var setting = valueUnitSetting.RawValuesSettings.Find(x => x.Name == value.Name);
                     if (setting != null)
                     {
                         if (setting.UnitIndex < 0)

@@ -123,5 +123,6 @@ namespace Sensor_Service_Software.Sensor
         public List<ValueSetting> DisplayValuesSettings { get; set; } = new List<ValueSetting>();                
         public List<ValueSetting> ActualValuesSettings { get; set; } = new List<ValueSetting>();
         public List<ValueSetting> ExtendedValuesSettings { get; set; } = new List<ValueSetting>();
+        public List<ValueSetting> RawValuesSettings { get; set; } = new List<ValueSetting>();
     }
 }

@@ -71,17 +71,17 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         }
         public void Update(float currentLowIs, float currentHighIs)
         {
-            this._CurrentLowIs = currentLowIs;
-            this._CurrentHighIs = currentHighIs;
+            this.CurrentLowIs = currentLowIs;
+            this.CurrentHighIs = currentHighIs;
         }
 
         public void Update(float currentLow, float currentLowIs, float currentHigh, float currentHighIs)
         {
 
-            this._CurrentLow = currentLow;
-            this._CurrentLowIs = currentLowIs;
-            this._CurrentHigh = currentHigh;
-            this._CurrentHighIs = currentHighIs;
+            this.CurrentLow = currentLow;
+            this.CurrentLowIs = currentLowIs;
+            this.CurrentHigh = currentHigh;
+            this.CurrentHighIs = currentHighIs;
         }
         #endregion
     }

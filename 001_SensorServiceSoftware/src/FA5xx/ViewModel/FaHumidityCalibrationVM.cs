@@ -793,7 +793,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
             try
             {
                 Calibration();
-                ShowCalPRes(CalSet, CalStat.OK);
+                ShowCalPRes(CalSet, CalSens.CalibrationError ? CalStat.NOK : CalStat.OK);
             }
             catch (OperationCanceledException)
             {
@@ -995,6 +995,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         BufCntS.Init();
         BufCntM.Init();
         BufTemp.Init();
+        CalibrationError = false;
     }
     #endregion
     }

@@ -80,7 +80,7 @@ namespace Sensor_Service_Software.FO5xx.ViewModel
 
         private bool CanSetOilParameter()
         {
-            if(this.SelectedOil.Name.Equals("Custom"))
+            if("Custom".Equals(this.SelectedOil.Name))
             {
                 IsSetOilParameterAble = false; 
             }

@@ -91,7 +91,7 @@ namespace Sensor_Service_Software.OI5xx.ViewModel
       }
       else if (_calibration.Count < _calibrationCntMax)
       {
-        if (rowIndex.HasValue && rowIndex < _calibrationCntMax && rowIndex >= 0)
+        if (rowIndex.HasValue && rowIndex < _calibration.Count && rowIndex >= 0)
         {
           Calibration.Insert(rowIndex.Value + 1, new FoCalibrationDataVM(new CalibrationValueModel(0, 0)));
         }
