@@ -107,7 +107,7 @@ public class PidCertMeasResult
             Deviation_Permissible_MGM3 = 0.005;
         }
 
-        InRange = Deviation_Absolute_MGM3 <= Deviation_Permissible_MGM3 ? true : false;
+        InRange = Math.Abs(Deviation_Absolute_MGM3) <= Deviation_Permissible_MGM3 ? true : false;
 
 
         IsoClass = toISO(Act_Value_MGM3);

@@ -64,8 +64,8 @@ namespace SensorService.Tests
         [InlineData(1.0, 0.0, 1.57, false)]
         [InlineData(64.0, 0.2, 68.0, true)]
         [InlineData(64.0, 0.2, 70.0, false)]
-        [InlineData(64.0, 0.2, 1.0, true)]
-        public void AReadingIsInRangeUpToTenPercentAboveWithFloorsForSmallValues(double ideal, double requiredMgm3, double actualPpb, bool inRange)
+        [InlineData(64.0, 0.2, 1.0, false)]
+        public void AReadingIsInRangeWithinTenPercentWithFloorsForSmallValues(double ideal, double requiredMgm3, double actualPpb, bool inRange)
         {
             var result = new PidCertMeasResult { Req_Value_PPB_Ideal = ideal, Req_Value_MGM3 = requiredMgm3 };
             result.CheckRun.Delta = actualPpb;
@@ -74,6 +74,20 @@ namespace SensorService.Tests
             result.CalcReadings();
 
             Assert.Equal(inRange, result.InRange);
+        }
+
+        [Fact]
+        public void ResultsArePopulatedFromFewerThanTwoMatchingChecks()
+        {
+            var calData = new PidDBData();
+            calData.Calibration.Points[0] = new PidCalibrationPoint { Raw = 100f, Reference = 0.00001f };
+            var certificate = new PidCertification();
+
+            certificate.PopulateResults(calData);
+            Assert.Empty(certificate.Results);
+            calData.CheckList.Add(new PidCheck { Number = 1, Concentration = 0.01f, ActualVoltage = 101f });
+            certificate.PopulateResults(calData);
+            Assert.Equal(1, Assert.Single(certificate.Results).Position);
         }
 
         [Fact]

@@ -102,7 +102,8 @@ namespace OcModbusLib.Data
                 r.CalcReadings();
             }
             
-            Results[0].BeautifyFirst(Results[1].CalibRun.Quot_mvppb);
+            if (Results.Count > 1)
+                Results[0].BeautifyFirst(Results[1].CalibRun.Quot_mvppb);
         }
 
         public void PopulateResults(PidDBData calData)
