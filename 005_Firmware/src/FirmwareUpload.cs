@@ -35,7 +35,7 @@ namespace Firmware
 				{
 					_modbus.GetCodeSignature();
 					var timespan = DateTime.Now - start;
-					return timespan.Milliseconds;
+					return (int)timespan.TotalMilliseconds;
 				}
 				catch (TimeoutException)
 				{
@@ -156,8 +156,10 @@ namespace Firmware
 			{
 				// This exception is fired, because the sensor will erase the bootloader and therefor the reset packet is not answered.
 			}
-
-			_modbus.Interface.SetReadTimeout(Timeout);
+			finally
+			{
+				_modbus.Interface.SetReadTimeout(Timeout);
+			}
 		}
 
 		public bool UpdateBootloader(string filePath)
@@ -224,7 +226,7 @@ namespace Firmware
 		public event ReportUpProgress ReportUploadProgress;
 		protected virtual void OnUpdateProgress(int prog)
 		{
-			ReportUploadProgress(prog); // prog is 0...100
+			ReportUploadProgress?.Invoke(prog); // prog is 0...100
 		}
 
 		public delegate void ReportSectorPos(int pos);
@@ -251,7 +253,7 @@ namespace Firmware
 		public event ReportException ReportUpdateException;
 		protected virtual void OnUpdateException(Exception ex)
 		{
-			ReportUpdateException(ex);
+			ReportUpdateException?.Invoke(ex);
 		}
 
 		public delegate void ReportUpResult(bool res);
@@ -259,7 +261,7 @@ namespace Firmware
 		public event ReportUpResult ReportUploadResult; //true = ok; false=error
 		protected virtual void OnUpdateResult(bool res)
 		{
-			ReportUploadResult(res);
+			ReportUploadResult?.Invoke(res);
 		}
 
 		public delegate void ReportFlashErase(bool state);

@@ -27,6 +27,8 @@ namespace Firmware
 			{
 				ReadTOut_backup = _modbus.Interface.GetReadTimeout();
 				WriteTOut_backup = _modbus.Interface.GetWriteTimeout();
+				_modbus.Interface.SetReadTimeout(ReadTOut);
+				_modbus.Interface.SetWriteTimeout(WriteTOut);
 			}
 			try
 			{
@@ -163,7 +165,7 @@ namespace Firmware
 		public override void Upload(string filePath, int ReadTOut = 0, int WriteTOut = 0)
 		{
 			var res = false;
-			if (!filePath.Contains(BOOT_FNAME))
+			if (!Path.GetFileName(filePath).Contains(BOOT_FNAME))
 			{
 				UploadPrepare(ReadTOut, WriteTOut);
 				res = UploadProcess(filePath, ReadTOut, WriteTOut);

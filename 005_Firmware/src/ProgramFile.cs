@@ -64,8 +64,8 @@ namespace Firmware
 		{
 			var data = new byte[0x134];			//0x134 = 308 byte
 			int Offset = 0x130;					//cod sig beginnt bei 0x130 = 304
-			var fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-			fs.Read(data, 0, 0x134);
+			using (var fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+				fs.Read(data, 0, 0x134);
 
 			return ReadU32(data, ref Offset);
 		}

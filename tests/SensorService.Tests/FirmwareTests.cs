@@ -106,7 +106,8 @@ namespace SensorService.Tests
             var settings = new FirmwareUploadSettings { HeaderOffset = 0x100, Baudrate = 115200, WordOrder = eMbWordOrder.WORD_ORDER_LE, Pagesize = 512, StartPage = 4 };
             var upload = new FirmwareUploadSerial(standIn.Modbus, standIn.SerialPort, settings);
             var events = new Events(upload);
-            string path = FlashFile("FO_App.bin", 1100, 0x100, FoSignature);
+            Directory.CreateDirectory(Path.Combine(_folder, "BOOT"));   // an application file in a folder named like a bootloader file
+            string path = FlashFile(Path.Combine("BOOT", "FO_App.bin"), 1100, 0x100, FoSignature);
 
             upload.Upload(path);
 
