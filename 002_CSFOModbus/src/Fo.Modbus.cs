@@ -31,7 +31,7 @@ namespace CS.FO.Modbus
             calibration.Date = reader.ReadU32();
             uint count = reader.ReadU32();
 
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < count && i < (DATA_LEN_CALIBRATION - 4) / 4; i++)
             {
                 CalibrationValueModel value = new CalibrationValueModel()
                 {
