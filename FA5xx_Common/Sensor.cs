@@ -1,7 +1,3 @@
-using System.CodeDom;
-using System.Diagnostics.CodeAnalysis;
-using SensorData;
-
 namespace FA5xx_Common
 {
     public enum ePressureType

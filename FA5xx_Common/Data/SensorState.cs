@@ -1,42 +1,72 @@
+/*
+ * Holds a named sensor flag whose boolean state is recomputed from a status word masked by
+ * StateMask, and notifies bound views whenever that state is assigned.
+ */
+using MvvmFoundation.Wpf;
+
 namespace FA5xx_Common.Data
 {
-    public enum SensorStat
+    public class SensorState :  ObservableObject
     {
-        ERR_NOERROR             = 0x00,
-        ERR_NOT_CALIBRATED      = 0x01,
-        ERR_LOW_VOLTAGE         = 0x02,
-        ERR_INTERNAL            = 0x04,
-        ERR_HUM                 = 0x08,
-        ERR_HUM_RANGE           = 0x10,
-        ERR_TEMP                = 0x20,
-        ERR_TEMP_RANGE          = 0x40,
-        ERR_NextCalElapsed      = 0x80,
-    }
-
-    public static class SSensorState
-    {
-        public static SensorStat
-        getSensorStat(uint stat)
+        
+        public SensorState()
         {
-            if (stat == 0x00)
-                return SensorStat.ERR_NOERROR;
-            else if ((stat & 0x01) != 0x00)
-                return SensorStat.ERR_NOT_CALIBRATED;
-            else if ((stat & 0x02) != 0x00)
-                return SensorStat.ERR_LOW_VOLTAGE;
-            else if ((stat & 0x04) != 0x00)
-                return SensorStat.ERR_INTERNAL;
-            else if ((stat & 0x08) != 0x00)
-                return SensorStat.ERR_HUM;
-            else if ((stat & 0x20) != 0x00)
-                return SensorStat.ERR_TEMP;
-            else if ((stat & 0x40) != 0x00)
-                return SensorStat.ERR_TEMP_RANGE;
-            else if ((stat & 0x10) != 0x00)
-                return SensorStat.ERR_HUM_RANGE;
-            else if ((stat & 0x80) != 0x00)
-                return SensorStat.ERR_NextCalElapsed;
-            return SensorStat.ERR_NOERROR;
+            
         }
+        /// <summary>
+        /// Assigns the backing fields directly, so construction raises no change notification.
+        /// </summary>
+        public SensorState(string name, bool state, uint mask)
+        {
+            _Name = name;
+            _State = state;
+            StateMask = mask;
+        }
+
+
+        string _Name;
+        public string Name
+        {
+            get { return _Name; }
+            set
+            {
+                _Name = value;
+            }
+        }
+        bool _State;
+        public bool State
+        {
+            get { return _State; }
+            set
+            {
+                _State = value;
+                RaisePropertyChanged("State");
+            }
+
+        }
+        uint _StateMask;
+        public uint StateMask
+        {
+            get { return _StateMask; }
+            set { _StateMask = value; }
+        }
+
+        /// <summary>
+        /// Any set bit under the mask gives false. For example, mask 0x04 with status 0x06 yields
+        /// false, and status 0x02 yields true. A mask of 0 always yields true.
+        /// </summary>
+        public bool SetState(uint state)
+        {
+            if ((state & _StateMask) != 0)
+            {
+                State = false;
+            }
+            else
+            {
+                State = true;
+            }
+            return _State;
+        }
+            
     }
 }
