@@ -237,12 +237,12 @@ namespace FaModbusLib
         {
             ModbusStreamWriter mStrWriter = new ModbusStreamWriter(this._Modbus.WordOrder);
 
-            mStrWriter.Write(Convert.ToUInt16(set.InputFilterGrade));
-            mStrWriter.Write(Convert.ToUInt16(set.Filter2StageGrade));
+            mStrWriter.Write(set.InputFilterGrade);
+            mStrWriter.Write(set.Filter2StageGrade);
 
             for (int i = 0; i < 2; i++)
             {
-                mStrWriter.Write(Convert.ToUInt16(set.Filter2Stage[i].FilterGrade));
+                mStrWriter.Write(set.Filter2Stage[i].FilterGrade);
                 mStrWriter.Write(set.Filter2Stage[i].Boundary);
                 mStrWriter.Write(set.Filter2Stage[i].Hysteresis);
             }
@@ -558,23 +558,23 @@ namespace FaModbusLib
         }
         public string getRTCount()
         {
-            string RTC;
+            string rtcText;
 
             UInt64 rtc = _Modbus.getU32(MOD_ADR_RTCOUNT);
 
-            RTC = ((int)(rtc / (60 * 60 * 24))).ToString();
-            RTC += "d ";   //days
+            rtcText = (rtc / (60 * 60 * 24)).ToString();
+            rtcText += "d ";   //days
 
-            RTC += ((int)((rtc / (60 * 60)) % 24)).ToString();
-            RTC += "h ";   //hours
+            rtcText += ((rtc / (60 * 60)) % 24).ToString();
+            rtcText += "h ";   //hours
 
-            RTC += ((int)((rtc / (60)) % 60)).ToString();
-            RTC += "m ";   //minutes
+            rtcText += ((rtc / (60)) % 60).ToString();
+            rtcText += "m ";   //minutes
 
-            RTC += ((int)(rtc % 60)).ToString();
-            RTC += "s";    //seconds
+            rtcText += (rtc % 60).ToString();
+            rtcText += "s";    //seconds
 
-            return RTC;
+            return rtcText;
         }
         public UInt32 getRTCountRaw()
         {
