@@ -21,9 +21,9 @@ namespace Firmware
 
 		public static string Codeversion2String(uint version)
 		{
-			var result1 = (ushort)(version >> 16);
-			var result2 = ((ushort)version).ToString("D2");
-			return result1 + "." + result2;
+			var major = version >> 16;
+			var minor = ((ushort)version).ToString("D2");
+			return major + "." + minor;
 		}
 
 		public int TryToConnect(int nTry, int timeout)
@@ -76,7 +76,7 @@ namespace Firmware
 			{
 				var regs = new ushort[MB_MAX_FRAME_DATA_LENGHT / 2];
 				NumTxBytes += MB_MAX_FRAME_DATA_LENGHT;
-				for (int i = 0; i < 123; i++)
+				for (int i = 0; i < MB_MAX_FRAME_DATA_LENGHT / 2; i++)
 				{
 					regs[i] = ToUInt16(dat, index);
 					index += 2;
@@ -145,12 +145,11 @@ namespace Firmware
 		public void EraseBootloader()
 		{
 			const int timeout = 7000; //7 Sekunden maximrelevanztime von msp430
-			var erase = SENSOR_BOOT_MODE;
-			var Timeout = _modbus.Interface.GetReadTimeout();
+			var oldTimeout = _modbus.Interface.GetReadTimeout();
 			_modbus.Interface.SetReadTimeout(timeout);
 			try
 			{
-				_modbus.writeSecureRegister(SENSOR_BOOT_MODE_SENS_ADDR, erase);
+				_modbus.writeSecureRegister(SENSOR_BOOT_MODE_SENS_ADDR, SENSOR_BOOT_MODE);
 			}
 			catch (InvalidOperationException)
 			{
@@ -158,7 +157,7 @@ namespace Firmware
 			}
 			finally
 			{
-				_modbus.Interface.SetReadTimeout(Timeout);
+				_modbus.Interface.SetReadTimeout(oldTimeout);
 			}
 		}
 
@@ -208,7 +207,7 @@ namespace Firmware
 				finally
 				{
 					if (fs != null)
-						((IDisposable)fs).Dispose();
+						fs.Dispose();
 				}
 			}
 			catch (Exception ex)
@@ -275,7 +274,7 @@ namespace Firmware
 
 		public delegate void ReportEnterBootloader(bool state);
 
-		public event ReportFlashErase ReportEnterBootloaderEvent;
+		public event ReportEnterBootloader ReportEnterBootloaderEvent;
 		protected virtual void OnEnterBootloader(bool state)
 		{
 			if (ReportEnterBootloaderEvent != null)

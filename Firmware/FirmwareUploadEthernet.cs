@@ -31,7 +31,7 @@ namespace Firmware
 			uint address = 0;
 			ushort[] rawData = new ushort[PACKAGE_DATA_SIZE / 2];
 			double percent;
-			uint packageLengthbytes = 0;
+			uint waitSteps = 0;
 
 			try
 			{
@@ -93,17 +93,17 @@ namespace Firmware
 						int progessComplete = (int)(percent * pos); // rest of progress 
 						double progPerStep = (double)1 / sWaitConnction * 50;
 
-						packageLengthbytes = 0;
-						while (_modbus.Interface.GetConnectionStatus() && packageLengthbytes < sWaitConnction)
+						waitSteps = 0;
+						while (_modbus.Interface.GetConnectionStatus() && waitSteps < sWaitConnction)
 						{
 							Thread.Sleep(1000);
-							packageLengthbytes++;
-							OnUpdateProgress((int)(progessComplete + progPerStep * packageLengthbytes));
+							waitSteps++;
+							OnUpdateProgress((int)(progessComplete + progPerStep * waitSteps));
 						}
 
 						startTime = DateTime.Now;
 
-						while (!_modbus.Interface.GetConnectionStatus() && packageLengthbytes < 50)
+						while (!_modbus.Interface.GetConnectionStatus() && waitSteps < 50)
 						{
 							runtime = DateTime.Now - startTime;
 							if (runtime.TotalSeconds > 20)
@@ -112,8 +112,8 @@ namespace Firmware
 								break;// can't reconnect within 20sec
 							}
 
-							packageLengthbytes++;
-							OnUpdateProgress((int)(progessComplete + progPerStep * packageLengthbytes));
+							waitSteps++;
+							OnUpdateProgress((int)(progessComplete + progPerStep * waitSteps));
 						}
 
 						// jump to 100%
@@ -123,7 +123,7 @@ namespace Firmware
 				finally
 				{
 					if (fs != null)
-						((IDisposable)fs).Dispose();
+						fs.Dispose();
 				}
 			}
 			catch (Exception ex)

@@ -139,7 +139,7 @@ namespace Firmware
 				finally
 				{
 					if (fs != null)
-						((IDisposable)fs).Dispose();
+						fs.Dispose();
 				}
 			}
 			catch (Exception ex)
@@ -180,7 +180,7 @@ namespace Firmware
 		private void ErasePages(ushort startAddress, ushort number)
 		{
 			const int TIMEOUT = 7000; //7 Sekunden maximrelavanztime von msp
-			var Timeout = _modbus.Interface.GetReadTimeout();
+			var oldTimeout = _modbus.Interface.GetReadTimeout();
 			_modbus.Interface.SetReadTimeout(TIMEOUT);
 			ushort[] ubRegData = new ushort[2];
 
@@ -197,7 +197,7 @@ namespace Firmware
 			}
 			finally
 			{
-				_modbus.Interface.SetReadTimeout(Timeout);
+				_modbus.Interface.SetReadTimeout(oldTimeout);
 			}
 		}
 

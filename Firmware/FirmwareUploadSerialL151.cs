@@ -67,7 +67,7 @@ namespace Firmware
 
 					while (sector < lastSector)
 					{
-						SectorAddress[0] = (ushort)(sector + 2);
+						SectorAddress[0] = (ushort)(sector + SECTOR_OFFSET);
 
 						OnUpdateSectorPos(SectorAddress[0] - 1);
 						fs.Read(sectorData, 0, SECTOR_BYTE_SIZE);
@@ -119,7 +119,7 @@ namespace Firmware
 					if (lastSectorSize > 0)
 					{
 						OnUpdateSectorPos(SectorAddress[0]);
-						SectorAddress[0] = (ushort)(lastSector + 2);    //letzte Flashsectoradresse
+						SectorAddress[0] = (ushort)(lastSector + SECTOR_OFFSET);    //letzte Flashsectoradresse
 
 						for (var j = 0; j < SECTOR_BYTE_SIZE; j++) sectorData[j] = 0x00;   //buffer löschen
 
@@ -143,7 +143,7 @@ namespace Firmware
 				finally
 				{
 					if (fs != null)
-						((IDisposable)fs).Dispose();
+						fs.Dispose();
 				}
 			}
 			catch (Exception ex)
@@ -157,7 +157,7 @@ namespace Firmware
 
 		private void WriteSectorAddress(ushort address, ushort[] SectorAddress)
 		{
-			var Timeout = _modbus.Interface.GetReadTimeout();
+			var oldTimeout = _modbus.Interface.GetReadTimeout();
 			_modbus.Interface.SetReadTimeout(5000);
 
 			try
@@ -170,7 +170,7 @@ namespace Firmware
 			}
 			finally
 			{
-				_modbus.Interface.SetReadTimeout(Timeout);
+				_modbus.Interface.SetReadTimeout(oldTimeout);
 			}
 		}
 

@@ -28,7 +28,7 @@ namespace Firmware
 		void ReadHeader(string filePath, int headerOffset)
 		{
 			var data = new byte[headerOffset + HEADER_SIZE];
-			int HeaderOffset = 0;
+			int index = 0;
 
 			using (FileStream FHandle = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
 			{
@@ -40,17 +40,17 @@ namespace Firmware
 				else
 					throw new InvalidFlashFileException("corrupt flash file.... (file is too small)");
 			}
-			Header.Length = ReadU32(data, ref HeaderOffset);
-			Header.Crc = ReadU32(data, ref HeaderOffset);
-			Header.CodeSignature = ReadU32(data, ref HeaderOffset);
-			Header.CodeVersion = ReadU32(data, ref HeaderOffset);
+			Header.Length = ReadU32(data, ref index);
+			Header.Crc = ReadU32(data, ref index);
+			Header.CodeSignature = ReadU32(data, ref index);
+			Header.CodeVersion = ReadU32(data, ref index);
 			Header.CodeVersionString = ToVersionString(Header.CodeVersion);
-			Header.PackDate = ReadU32(data, ref HeaderOffset);
+			Header.PackDate = ReadU32(data, ref index);
 			Header.PackDateW = ToCSharpTime(Header.PackDate);
-			Header.ProjectName = ReadString(data, ref HeaderOffset, 0x10);     //16 Char! (0x10)
-			Header.CompileDate = ReadString(data, ref HeaderOffset, 0x10);     //16 Char! (0x10)
-			Header.CompileTime = ReadString(data, ref HeaderOffset, 0x10);     //16 Char! (0x10)
-			Header.CopyRight = ReadString(data, ref HeaderOffset, 0x30);     //48 Char! (0x30)
+			Header.ProjectName = ReadString(data, ref index, 0x10);     //16 Char! (0x10)
+			Header.CompileDate = ReadString(data, ref index, 0x10);     //16 Char! (0x10)
+			Header.CompileTime = ReadString(data, ref index, 0x10);     //16 Char! (0x10)
+			Header.CopyRight = ReadString(data, ref index, 0x30);     //48 Char! (0x30)
 
 		}
 
