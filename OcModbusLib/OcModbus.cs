@@ -526,7 +526,7 @@ namespace OcModbusLib
         {
             UInt32 hw_option = _modbus.getU32(MOD_ADR_HW_OPTION) & 0xFFFFFFFE;
             hw_option |= (value == true ? (UInt32)0x00000001 : (UInt32)0x00000000);
-            _modbus.writeSecureRegister(MOD_ADR_HW_OPTION, Convert.ToUInt32(hw_option));
+            _modbus.writeSecureRegister(MOD_ADR_HW_OPTION, hw_option);
         }
     }
 }

@@ -130,9 +130,9 @@ public class PidCertMeasResult
 
 
 
-    private string toISORoman(double ival)
+    private string toISORoman(double dval)
     {
-        int iso = toISO(ival);
+        int iso = toISO(dval);
 
 
         return toRoman(iso);

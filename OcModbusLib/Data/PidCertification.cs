@@ -51,9 +51,9 @@ namespace OcModbusLib.Data
         {
             foreach (PidCalibrationPoint pt in points)
             {
-                double chkRef = Math.Round((double)(pt.Reference * 1000), 3);
-                double tmpRef = Math.Round((double)chk.Concentration, 3);
-                if ((chkRef > 0) && (chkRef == tmpRef))
+                double pointRef = Math.Round(pt.Reference * 1000, 3);
+                double checkRef = Math.Round(chk.Concentration, 3);
+                if ((pointRef > 0) && (pointRef == checkRef))
                 {
                     return pt;
                 }
@@ -63,26 +63,26 @@ namespace OcModbusLib.Data
 
         private void calculateResults()
         {
-            double zeros = 0;
-            double zero  = 0;
-            double quatmvppb = 0;
+            double checkZero = 0;
+            double calibZero = 0;
+            double quotMvppb = 0;
 
             foreach (PidCertMeasResult r in Results)
             {
                 if (r.Req_Value_PPB < 0.03)
                 {
-                    zero  = r.CalibRun.Voltage;
-                    zeros = r.CheckRun.Voltage;
+                    calibZero = r.CalibRun.Voltage;
+                    checkZero = r.CheckRun.Voltage;
                 }
             }
 
             foreach (PidCertMeasResult r in Results)
             {
-                r.CalibRun.Delta = r.CalibRun.Voltage - zero;
-                r.CheckRun.Delta = r.CheckRun.Voltage - zeros;
+                r.CalibRun.Delta = r.CalibRun.Voltage - calibZero;
+                r.CheckRun.Delta = r.CheckRun.Voltage - checkZero;
                 if (r.Req_Value_PPB_Ideal == 32)
                 {
-                    quatmvppb = r.CalibRun.Delta  / r.Req_Value_PPB;
+                    quotMvppb = r.CalibRun.Delta  / r.Req_Value_PPB;
                 }
             }
 
@@ -90,7 +90,7 @@ namespace OcModbusLib.Data
             {
                 if (r.Req_Value_PPB_Ideal <= 32)
                 {
-                    r.CalibRun.Quot_mvppb = quatmvppb;
+                    r.CalibRun.Quot_mvppb = quotMvppb;
                 } else
                 {
                     r.CalibRun.Quot_mvppb = r.CalibRun.Delta / r.Req_Value_PPB;
