@@ -27,7 +27,7 @@ namespace SensorData
             this.Stop = 0;
             this.Par = 1;
             this.Enable = true;
-            this.WordOrder = 0xABCD;
+            this.WordOrder = (ushort)eMbWordOrder.CsNetWordOrder;
         }
     }
 }
