@@ -65,8 +65,8 @@ namespace Sensor_Service_Software.KM
     public float GetMaxPressure()
     {
       float ret = Single.NaN;
-      UInt16 card = _modbus.getU16(ADR_MAX_PRESSURE_AND_DP_RANGE);
-      UInt16 res = (UInt16)((card >> 0) & 0x0f);
+      UInt16 maxPressureAndDpRange = _modbus.getU16(ADR_MAX_PRESSURE_AND_DP_RANGE);
+      UInt16 res = (UInt16)((maxPressureAndDpRange >> 0) & 0x0f);
       eMaxPressure max = (eMaxPressure)res;
       switch (max)
       {
