@@ -190,12 +190,10 @@ namespace Sensor_Service_Software.Model
         {
             try
             {
-                uint intValue = 0;
                 switch (parameter.ToString())
                 {
                     case "ProductionCode":
-                        intValue = _modbus.getProductionCode();
-                        Value = intValue.ToString("D8");
+                        Value = _modbus.getProductionCode().ToString("D8");
                         break;
                     case "SerialNumber":
                         Value = _modbus.getSerial();
