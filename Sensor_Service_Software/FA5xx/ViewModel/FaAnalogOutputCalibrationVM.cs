@@ -24,7 +24,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         #endregion
 
         #region private vars
-        private eAnalogCalibrationVersion _AnalogCalibrationState = eAnalogCalibrationVersion.Old;
+        private eAnalogCalibrationVersion _AnalogCalibrationVersion = eAnalogCalibrationVersion.Old;
         eAnalogChannel _SelectedChannel = eAnalogChannel.Channel1;
 
         List<AnalogCalibrationChannel> _channels = new List<AnalogCalibrationChannel>();
@@ -79,10 +79,10 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         #region public 
         public eAnalogCalibrationVersion AnalogCalibrationVersion
         {
-            get { return _AnalogCalibrationState; }
+            get { return _AnalogCalibrationVersion; }
             set
             {
-                _AnalogCalibrationState = value;
+                _AnalogCalibrationVersion = value;
                 RaisePropertyChanged("AnalogCalibrationVersion");
             }
         }
@@ -243,9 +243,9 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
                 }
                 RaisePropertyChanged("Channel");
             }
-            catch (Exception cc)
+            catch (Exception exception)
             {
-                ExceptionHandler.HandleThemed(cc);
+                ExceptionHandler.HandleThemed(exception);
             }
         }
 
@@ -359,16 +359,16 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         }
         void get4_20()
         {
-            var channel1 = eAnalogChannel.Channel1;
-            AnaSetDat aSetting = _sensor.Modbus.getAnaSettings(channel1);
+            var channel = eAnalogChannel.Channel1;
+            AnaSetDat aSetting = _sensor.Modbus.getAnaSettings(channel);
             Analog_20ValSetIndex = aSetting.Index;
             ErrorIdx = (eAnalogError)aSetting.ErrorIndex;
             Analog4mA = aSetting.ScaleLow;
             Analog20mA = aSetting.ScaleHigh;
             if (AnalogCh2Enabled)
             {
-                channel1 = eAnalogChannel.Channel2;
-                aSetting = _sensor.Modbus.getAnaSettings(channel1);
+                channel = eAnalogChannel.Channel2;
+                aSetting = _sensor.Modbus.getAnaSettings(channel);
                 Analog_20ValCh2SetIndex = aSetting.Index;
                 ErrorIdx = (eAnalogError)aSetting.ErrorIndex;
                 Analog4mACh2 = aSetting.ScaleLow;
