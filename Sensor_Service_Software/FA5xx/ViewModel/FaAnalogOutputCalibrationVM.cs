@@ -398,17 +398,17 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         void set4_20()
         {
             var aSetting = new AnaSetDat();
-            aSetting.Index = (int)(UInt16)_Analog_20ValSetIndex;
+            aSetting.Index = (UInt16)_Analog_20ValSetIndex;
             aSetting.ErrorIndex = (int)_ErrorIdx;
-            aSetting.ScaleLow = (float)Convert.ToDouble(_Analog4mA);
-            aSetting.ScaleHigh = (float)Convert.ToDouble(_Analog20mA);
+            aSetting.ScaleLow = _Analog4mA;
+            aSetting.ScaleHigh = _Analog20mA;
             _sensor.Modbus.setAnaSettings(eAnalogChannel.Channel1,aSetting);
             if (AnalogCh2Enabled)
             {
-                aSetting.Index = (int)(UInt16)_Analog_20ValCh2SetIndex;
+                aSetting.Index = (UInt16)_Analog_20ValCh2SetIndex;
                 aSetting.ErrorIndex = (int)_ErrorIdx;
-                aSetting.ScaleLow = (float)Convert.ToDouble(_Analog4mACh2);
-                aSetting.ScaleHigh = (float)Convert.ToDouble(_Analog20mACh2);
+                aSetting.ScaleLow = _Analog4mACh2;
+                aSetting.ScaleHigh = _Analog20mACh2;
                 _sensor.Modbus.setAnaSettings(eAnalogChannel.Channel2, aSetting);
             }
     }
