@@ -973,12 +973,11 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         {
             CntRs cnt = new CntRs();
 
-            uint val;
-            BufCntM.Add(CntM = val = _fa450Sens.getCntM());
+            BufCntM.Add(CntM = _fa450Sens.getCntM());
            cnt = _fa450Sens.getCntRS();
 
-            BufCntR.Add(CntR = val = cnt.CntR);
-            BufCntS.Add(CntS = val = cnt.CntS);
+            BufCntR.Add(CntR = cnt.CntR);
+            BufCntS.Add(CntS = cnt.CntS);
             BufTemp.Add(Temp = _fa450Sens.getTemp());
             ErrorCnt = 0;
         }
