@@ -13,9 +13,9 @@ namespace Sensor_Service_Software.DeviceSpecific.ViewModel
         {
             if (codeSignature != SensorType.GetCodeSignature(eType.KM422))
             {
-                var faModbus = new KmModbus(modbus);
+                var kmModbus = new KmModbus(modbus);
 
-                FactoryOffsetsData = new KM.ViewModel.KmFactoryOffsetsVM(faModbus, codeSignature);
+                FactoryOffsetsData = new KM.ViewModel.KmFactoryOffsetsVM(kmModbus, codeSignature);
             }
             else
             {

@@ -14,9 +14,9 @@ namespace Sensor_Service_Software.DeviceSpecific.ViewModel
 
             if (codeSignature != SensorType.GetCodeSignature(eType.KM422))
             {
-                var faModbus = new KmModbus(modbus);
+                var kmModbus = new KmModbus(modbus);
 
-                UserOffsetsData = new KM.ViewModel.KmUserOffsetsVM(faModbus, codeSignature);
+                UserOffsetsData = new KM.ViewModel.KmUserOffsetsVM(kmModbus, codeSignature);
             }
             else
             {
