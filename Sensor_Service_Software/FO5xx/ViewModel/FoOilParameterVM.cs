@@ -6,7 +6,6 @@ using Sensor_Service_Software.Sensor;
 using Sensor_Service_Software.Model;
 using CsControlsLib.ViewModel;
 using CS.FO.Modbus.Model;
-using MvvM_Helpers.ViewModel;
 
 namespace Sensor_Service_Software.FO5xx.ViewModel
 {
@@ -69,7 +68,7 @@ namespace Sensor_Service_Software.FO5xx.ViewModel
     {
       try
       {
-        ((DataViewModel<CS.FO.Modbus.Model.OilParameter>)OilParameter).Set(_sensor.getOilParameter());
+        OilParameter.Set(_sensor.getOilParameter());
       }
       catch (Exception ex)
       {
