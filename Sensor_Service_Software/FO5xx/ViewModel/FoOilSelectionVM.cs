@@ -15,7 +15,7 @@ namespace Sensor_Service_Software.FO5xx.ViewModel
         #region private vars
         private ObservableCollection<Oil> _Oils = new ObservableCollection<Oil>();
 
-        private Oil _SelectedOilParameter = new Oil();
+        private Oil _SelectedOil = new Oil();
 
         RelayCommand _SetOilParameterCommand;
         private bool IsSetOilParameterAble = true;
@@ -44,11 +44,11 @@ namespace Sensor_Service_Software.FO5xx.ViewModel
 
         public Oil SelectedOil
         {
-            get { return _SelectedOilParameter; }
+            get { return _SelectedOil; }
             set
             {
 
-                _SelectedOilParameter = value;
+                _SelectedOil = value;
                 RaisePropertyChanged("SelectedOil");
             }
         }
